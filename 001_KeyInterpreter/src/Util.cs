@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using System.Text;
+using System.Windows.Forms;
+
+namespace KeyInterpreter {
+    public static class Util {
+
+        // index: 0から始まる位置。負数なら末尾から数える。
+        public static string SubStringEx(this string source, int index, int length) {
+
+            int l = source.Length;
+            if (length <= 0) return "";
+            if (index >= l) return "";
+            // Still negative after adding the length, the index is clamped to 0.
+            if (index < 0) {
+                index += l;
+                if (index < 0) index = 0;
+            }
+            if (index + length >= l) return source.Substring(index);
+            return source.Substring(index, length);
+        }
+
+        /// <summary>
+        /// Modifier letters A, C and S come first, then the key: a digit, a lowercase letter, "#"
+        /// plus a digit for the keypad, F1 to F24, or hex for other keys.
+        /// </summary>
+        public static string ShortCode(this Keys keys) {
+            string c = "";
+            if ((keys & Keys.Alt) == Keys.Alt) c += "A";
+            if ((keys & Keys.Control) == Keys.Control) c += "C";
+            if ((keys & Keys.Shift) == Keys.Shift) c += "S";
+            // Masks off the modifier bits, leaving only the key code.
+            var kn = (int)keys & 0xffff;
+            if (48 <= kn && kn <= 57) c += (Keys)(48 + ((int)keys - 48));
+            else if (65 <= kn && kn <= 90) c += (Keys)(97 + ((int)keys - 65));
+            else if (96 <= kn && kn <= 105) c += "#" + (Keys)(48 + ((int)keys - 96));
+            else if (112 <= kn && kn <= 135) c += "F" + (Keys)(1 + (int)keys - 112);
+            else if (kn <= 0xff) c += kn.ToString("X2");
+            else c += kn.ToString("X4");
+            return c;
+        }
+
+        /// <summary>
+        /// The separator goes only between items, e.g. 1,2,3 with "," gives "1,2,3".
+        /// </summary>
+        public static string JoinString<T> (this IEnumerable<T> source, string separator = "") {
+            var joiner = "";
+            var sb = new StringBuilder();
+            foreach (var s in source) {
+                sb.AppendFormat("{0}{1}", joiner, s.ToString());
+                joiner = separator;
+            }
+            return sb.ToString();
+        }
+
+    }
+}
