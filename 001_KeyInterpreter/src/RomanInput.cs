@@ -206,7 +206,7 @@ namespace KeyInterpreter {
             }
         }
 
-        const string NnSpecialChars = "aeinou";
+        const string NnSpecialChars = "aeinouy";
 
         /// <summary>
         /// Final n before a unit: a single "n" is enough unless the next spelling starts with a

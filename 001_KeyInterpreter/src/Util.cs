@@ -31,10 +31,10 @@ namespace KeyInterpreter {
             if ((keys & Keys.Shift) == Keys.Shift) c += "S";
             // Masks off the modifier bits, leaving only the key code.
             var kn = (int)keys & 0xffff;
-            if (48 <= kn && kn <= 57) c += (Keys)(48 + ((int)keys - 48));
-            else if (65 <= kn && kn <= 90) c += (Keys)(97 + ((int)keys - 65));
-            else if (96 <= kn && kn <= 105) c += "#" + (Keys)(48 + ((int)keys - 96));
-            else if (112 <= kn && kn <= 135) c += "F" + (Keys)(1 + (int)keys - 112);
+            if (48 <= kn && kn <= 57) c += (char)kn;
+            else if (65 <= kn && kn <= 90) c += (char)(97 + (kn - 65));
+            else if (96 <= kn && kn <= 105) c += "#" + (char)(48 + (kn - 96));
+            else if (112 <= kn && kn <= 135) c += "F" + (1 + kn - 112);
             else if (kn <= 0xff) c += kn.ToString("X2");
             else c += kn.ToString("X4");
             return c;
