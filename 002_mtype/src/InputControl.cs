@@ -194,7 +194,7 @@ namespace mtype
 
         private void UpdateStatus()
         {
-            if (_targets.State == InputTargets.StateType.Ready)
+            if (_targets.State == InputTargets.StateType.Prepare)
             {
                 TimeArea.Text = "(ready)";
             }
@@ -292,8 +292,10 @@ namespace mtype
 
         private void GoNext()
         {
-            SetTarget(_targets.NextTarget());
+            // Cleared first: on the last target NextTarget raises Finished, which counts what is
+            // still in the box.
             InputArea.Text = "";
+            SetTarget(_targets.NextTarget());
         }
 
         private void InputArea_KeyPress(object sender, KeyPressEventArgs e)

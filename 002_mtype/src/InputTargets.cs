@@ -246,7 +246,8 @@ namespace mtype
                     _index = _sortedIndex[Utility.ModPlus(_count, _sortedIndex.Count)];
                     break;
                 case ChooseMode.Sequential:
-                    _index++;
+                    // From the first target, wrapping as the Random branch does.
+                    _index = Utility.ModPlus(_count, _targets.Count);
                     break;
                 default:
                     throw new ApplicationException("Illegal SelectType");

@@ -335,15 +335,15 @@ namespace mtype
 					UpdateSentence();
 					break;
 
-				case TypeResult.Next:
+				case TypeResult.EndChunk:
 					// 次へ
 					CharCount += Sentences[SentenceIndex].LastChunkText.Length;
 					UpdateSentence();
 					break;
 
-				case TypeResult.NewSentence:
+				case TypeResult.FinishAll:
 					// 次の問題
-					CharCount += lRuby.Text.Length;
+					CharCount += Sentences[SentenceIndex].LastChunkText.Length;
 					SetNewSentence();
 					break;
 

@@ -231,9 +231,8 @@ namespace mtype
             var list = Enumerable.Range(0, size).ToList();
             for (int i = size - 1; i > 0; i--)
             {
-                // Next(i) returns 0..i-1, so an element never stays at its own index. This gives a
-                // cyclic permutation, not a uniform shuffle.
-                var j = r.Next(i);
+                // Draws from 0..i, so an element may stay at its own index.
+                var j = r.Next(i + 1);
                 var temp = list[i];
                 list[i] = list[j];
                 list[j] = temp;
