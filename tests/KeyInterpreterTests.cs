@@ -69,6 +69,8 @@ namespace Tests
             Assert.Equal(TypeResult.Miss, Type(sentence, "こ"));
             Assert.Equal(TypeResult.EndChunk, Type(sentence, "゛"));
             Assert.Equal(TypeResult.FinishAll, Type(sentence, "っこう"));
+            sentence = Sentence.SentenceKana.Regist("「が」");
+            Assert.Equal(TypeResult.FinishAll, Type(sentence, "「か゛」"));
         }
 
         [Fact]

@@ -39,6 +39,13 @@ namespace Tests
         }
 
         [Fact]
+        public void FontSizeOfAnAreaSmallerThanThePaddingIsUsable()
+        {
+            using (var control = new Control { ClientSize = new Size(0, 0) })
+                Assert.True(Utility.GetFontSize(control, SystemFonts.DefaultFont.FontFamily, new Padding(10), 20, 6) > 0);
+        }
+
+        [Fact]
         public void BrokenKeyFileIsLoggedAndTheBuiltInTableUsed()
         {
             Config.D.KeyFile = WriteTemp(".key", "broken");

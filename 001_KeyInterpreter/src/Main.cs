@@ -142,8 +142,8 @@ namespace KeyInterpreter
 			{"＾", "^"},
 			{"～", "~"},
 			{"＠", "@"},
-			{"「", "["},
-			{"」", "]"},
+			{"「", "「"},
+			{"」", "」"},
 			{"；", ";"},
 			{"：", ":"},
 			{"＋", "+"},
@@ -173,7 +173,8 @@ namespace KeyInterpreter
 				string s = ch.ToString();
 
 				// Voiced and semi-voiced kana become base kana plus a mark, e.g. "が" is typed as
-				// "か" then "゛"; full-width symbols map to their half-width key.
+				// "か" then "゛"; full-width symbols map to their half-width key, but 「 and 」 keep
+				// their own shifted kana keys.
 				if (kanaDict.ContainsKey(s)) {
 					TypePattern pat = new TypePattern(kanaDict[s]);
 					chunks.Add(new Chunk(s, new List<TypePattern>() { pat }));

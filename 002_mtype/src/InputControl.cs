@@ -217,8 +217,10 @@ namespace mtype
         Bitmap _canvas;
         private void SetTarget(string target)
         {
-            // A new bitmap, sized to the current target area, is created for each sentence.
-            // SetDiffIndicator later draws on this same bitmap.
+            // A new bitmap, sized to the current target area, is created for each sentence and the
+            // previous one released. SetDiffIndicator later draws on this same bitmap.
+            if (_canvas != null)
+                _canvas.Dispose();
             _canvas = new Bitmap(TargetArea.Width, TargetArea.Height);
             Graphics g = Graphics.FromImage(_canvas);
             StringFormat format = StringFormat.GenericTypographic;

@@ -201,10 +201,10 @@ namespace mtype
         {
             // State must be Prepare before Load so that mode lines in the file are accepted.
             State = StateType.Prepare;
-            Load();
-            if (_targets == null || _targets.Count < 1)
+            if (!Load() || _targets == null || _targets.Count < 1)
             {
-                // Throwing stops Start from entering Input with an empty list.
+                // Throwing stops Start from entering Input with an empty list, or with the targets
+                // of an earlier load when this one failed.
                 throw new ApplicationException("No Target");
             }
         }

@@ -40,7 +40,8 @@ namespace mtype
 
         public static float GetFontSize(Control ctrl, string fontName, Padding labelPadding, int column, int row)
         {
-            return GetFontSize(ctrl, new FontFamily(fontName), labelPadding, column, row);
+            using (var fontFamily = new FontFamily(fontName))
+                return GetFontSize(ctrl, fontFamily, labelPadding, column, row);
         }
 
         public static SizeF LastFullCharSize { get; private set; }
@@ -59,16 +60,20 @@ namespace mtype
             float efs = fs;
             float fsMin = 0;
             float fsMax = fs + 1f;
-            // Each pass creates two Font objects that are never disposed.
+            // No size fits an empty area, such as a minimized form's, so the first size is kept.
+            if (areaWidth <= 0 || areaHeight <= 0)
+                return fs;
             Graphics gc = ctrl.CreateGraphics();
 
             // 二分探索で決める
             while (true)
             {
+                var font = new Font(fontFamily, fs);
                 // 幅は最初のキーを基準にする、
-                var sizeFull = gc.MeasureString("国", new Font(fontFamily, fs));
+                var sizeFull = gc.MeasureString("国", font);
                 // 2番目のキーは変わる文字を確認して、最大値を確認する
-                var size = gc.MeasureString("国国", new Font(fontFamily, fs));
+                var size = gc.MeasureString("国国", font);
+                font.Dispose();
                 // それで一文字幅を再計測
                 LastFullCharSize = new SizeF(size.Width - sizeFull.Width, sizeFull.Height);
                 // 先頭2文字分は全幅で計算する
