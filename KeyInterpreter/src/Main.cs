@@ -224,16 +224,12 @@ namespace KeyInterpreter
 			_availableChars = new HashSet<char>();
 
 			// 半角文字群
-			string str1 = KeyManager.RomanElements;
-
-			foreach (char ch in str1) {
+			foreach (char ch in KeyManager.RomanElements) {
 				_availableChars.Add(ch);
 			}
 
 			// 全角文字群
-			string str2 = KeyManager.KanaElements;
-
-			foreach (char ch in str2) {
+			foreach (char ch in KeyManager.KanaElements) {
 				_availableChars.Add(ch);
 			}
 

@@ -32,14 +32,12 @@ namespace KeyInterpreter {
             // key sequence depends on that unit. As the last character it falls through and uses
             // its own table entry.
             if (source[ix] == 'っ' && ix < len - 1) {
-                var rest1 = GetMaximumString(source, ix + 1);
-                var candidates1 = GetLtuCandidates(rest1).ToList();
-                return new Chunk("っ" + rest1, candidates1);
+                var rest = GetMaximumString(source, ix + 1);
+                return new Chunk("っ" + rest, GetLtuCandidates(rest).ToList());
             }
             if (source[ix] == 'ん' && ix < len - 1) {
-                var rest2 = GetMaximumString(source, ix + 1);
-                var candidates2 = GetNnCandidates(rest2).ToList();
-                return new Chunk("ん" + rest2, candidates2);
+                var rest = GetMaximumString(source, ix + 1);
+                return new Chunk("ん" + rest, GetNnCandidates(rest).ToList());
             }
             var ch = GetMaximumString(source, ix);
             List<TypePattern> candidates;
@@ -166,8 +164,7 @@ namespace KeyInterpreter {
         void FillAvailableChars () {
             if (_availableChars != null && _availableChars.Count > 0) return;
             _availableChars = new HashSet<char>();
-            var ascii = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz-,.!?[]・";
-            foreach (var c in ascii) _availableChars.Add(c);
+            foreach (var c in KeyManager.RomanElements) _availableChars.Add(c);
             foreach (var ch in patterns.Keys) {
                 foreach (var c in ch) _availableChars.Add(c);
             }
@@ -184,7 +181,6 @@ namespace KeyInterpreter {
         }
 
         const string ltuSpecialChars = "bcdfghjklmpqrstvwxyz";
-        const string ltuNnSpecialChars = "bcdfghjklmpqrstvwxyz";
 
         /// <summary>
         /// Small tsu before a unit: doubles the first consonant (e.g. "ka" gives "kka"), or types

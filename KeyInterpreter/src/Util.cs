@@ -30,11 +30,11 @@ namespace KeyInterpreter {
             if ((keys & Keys.Control) == Keys.Control) c += "C";
             if ((keys & Keys.Shift) == Keys.Shift) c += "S";
             // Masks off the modifier bits, leaving only the key code.
-            var kn = (int)keys & 0xffff;
-            if (48 <= kn && kn <= 57) c += (char)kn;
-            else if (65 <= kn && kn <= 90) c += (char)(97 + (kn - 65));
-            else if (96 <= kn && kn <= 105) c += "#" + (char)(48 + (kn - 96));
-            else if (112 <= kn && kn <= 135) c += "F" + (1 + kn - 112);
+            var kn = (int)(keys & Keys.KeyCode);
+            if ((int)Keys.D0 <= kn && kn <= (int)Keys.D9) c += (char)kn;
+            else if ((int)Keys.A <= kn && kn <= (int)Keys.Z) c += (char)('a' + (kn - (int)Keys.A));
+            else if ((int)Keys.NumPad0 <= kn && kn <= (int)Keys.NumPad9) c += "#" + (char)('0' + (kn - (int)Keys.NumPad0));
+            else if ((int)Keys.F1 <= kn && kn <= (int)Keys.F24) c += "F" + (1 + kn - (int)Keys.F1);
             else if (kn <= 0xff) c += kn.ToString("X2");
             else c += kn.ToString("X4");
             return c;
