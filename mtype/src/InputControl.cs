@@ -13,20 +13,20 @@ namespace mtype
         Label TimeArea = new Label()
         {
             Anchor = (AnchorStyles.Left | AnchorStyles.Right),
-            BackColor = (Color)Config.D.BackColor,
-            ForeColor = (Color)Config.D.TextColor,
+            BackColor = Config.D.BackColor,
+            ForeColor = Config.D.TextColor,
             TextAlign = ContentAlignment.MiddleCenter,
         };
         PictureBox TargetArea = new PictureBox()
         {
             Anchor = (AnchorStyles.Left | AnchorStyles.Right),
-            BackColor = (Color)Config.D.BackColor,
+            BackColor = Config.D.BackColor,
         };
         TextBox InputArea = new TextBox()
         {
             Anchor = (AnchorStyles.Left | AnchorStyles.Right),
-            BackColor = (Color)Config.D.BackColor,
-            ForeColor = (Color)Config.D.TextColor,
+            BackColor = Config.D.BackColor,
+            ForeColor = Config.D.TextColor,
             TextAlign = HorizontalAlignment.Left,
             Multiline = false,
             ReadOnly = true,
@@ -35,8 +35,8 @@ namespace mtype
         Label MessageArea = new Label()
         {
             Anchor = (AnchorStyles.Left | AnchorStyles.Right),
-            BackColor = (Color)Config.D.BackColor,
-            ForeColor = (Color)Config.D.TextColor,
+            BackColor = Config.D.BackColor,
+            ForeColor = Config.D.TextColor,
             TextAlign = ContentAlignment.MiddleCenter,
         };
 
@@ -162,10 +162,10 @@ namespace mtype
             TimeArea.Height = (int)(smallFull.Height * 1.5f);
             // Target                  
             TargetFont = new Font(Config.D.TypeFont, typeDefaultFontSize);
-            TargetBrush = new SolidBrush((Color)Config.D.TextColor);
+            TargetBrush = new SolidBrush(Config.D.TextColor);
             EmphasizedFont = new Font(Config.D.TypeFont, typeDefaultFontSize, FontStyle.Bold);
             EmphasizedBrush = new SolidBrush(EM_COLOR);
-            BackgroundBrush = new SolidBrush((Color)Config.D.BackColor);
+            BackgroundBrush = new SolidBrush(Config.D.BackColor);
             TargetArea.Top = TimeArea.Bottom;
             TargetArea.Height = (int)(largeFull.Height * 2.5f);
             // Input
@@ -186,7 +186,7 @@ namespace mtype
         {
             // Ratio moves the text colour between the background colour and the text colour,
             // fading the text in or out.
-            Color newColor = Utility.InterpolateColor((Color)Config.D.BackColor, (Color)Config.D.TextColor, Animation.Ratio);
+            Color newColor = Utility.InterpolateColor(Config.D.BackColor, Config.D.TextColor, Animation.Ratio);
             TimeArea.ForeColor = newColor;
             TargetArea.ForeColor = newColor;
             InputArea.ForeColor = newColor;
@@ -224,7 +224,7 @@ namespace mtype
             _canvas = new Bitmap(TargetArea.Width, TargetArea.Height);
             Graphics g = Graphics.FromImage(_canvas);
             StringFormat format = StringFormat.GenericTypographic;
-            g.Clear((Color)Config.D.BackColor);
+            g.Clear(Config.D.BackColor);
 
             float x = 0;
             int pos = 0;
@@ -262,10 +262,9 @@ namespace mtype
                         continue;
                     }
                 }
-                var subsub = target.Substring(pos);
-                var ss = g.MeasureString(subsub, TargetFont, 60000, format);
-                g.DrawString(subsub, TargetFont, TargetBrush, new PointF(x, 0), format);
-                current.Append(subsub);
+                var rest = target.Substring(pos);
+                g.DrawString(rest, TargetFont, TargetBrush, new PointF(x, 0), format);
+                current.Append(rest);
                 break;
             }
             g.Dispose();
@@ -309,9 +308,8 @@ namespace mtype
                 return;
             if (State == ControlState.Finished)
             {
-                // 27 is the Escape key code. The fade-out runs first, and Finished is raised only
-                // after the animation ends.
-                if (e.KeyChar == (char)27)
+                // The fade-out runs first, and Finished is raised only after the animation ends.
+                if (e.KeyChar == (char)Keys.Escape)
                 {
                     PostTimerAction = new Action(() =>
                     {
