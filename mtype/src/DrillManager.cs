@@ -43,19 +43,19 @@ namespace mtype
             if (!File.Exists(path))
                 return false;
             var bodyName = System.IO.Path.GetFileNameWithoutExtension(path);
-            var iPath = MakeUniquePath(Utility.AppDataFolder, bodyName, 2, DRILL_EXT);
-            if (string.IsNullOrEmpty(iPath))
+            var destPath = MakeUniquePath(Utility.AppDataFolder, bodyName, 2, DRILL_EXT);
+            if (string.IsNullOrEmpty(destPath))
                 return false;
             try
             {
-                File.Copy(path, iPath);
+                File.Copy(path, destPath);
             }
             catch (Exception e)
             {
                 Log.Error("DrillManager.AddDrill exception : " + e.ToString());
                 return false;
             }
-            Drills.Add(new Drill(iPath));
+            Drills.Add(new Drill(destPath));
             return true;
         }
         public void RemoveDrill(Drill target)

@@ -302,7 +302,7 @@ namespace mtype
         {
             if(line.StartsWith(CHOOSE_MODE_HEADER) && line.Length > CHOOSE_MODE_HEADER.Length)
             {
-                var chooseMode = TranslateMode(line.Substring(CHOOSE_MODE_HEADER.Length));
+                var chooseMode = TranslateChooseMode(line.Substring(CHOOSE_MODE_HEADER.Length));
                 if(chooseMode.HasValue)
                 {
                     TargetChoose = chooseMode.Value;
@@ -311,7 +311,7 @@ namespace mtype
             }
             return false;
         }
-        private ChooseMode? TranslateMode(string source)
+        private ChooseMode? TranslateChooseMode(string source)
         {
             int t = -1;
             // Only defined values are accepted: 0 is Random and 1 is Sequential.
@@ -325,10 +325,10 @@ namespace mtype
         {
             if(line.StartsWith(FINISH_MODE_HEADER) && line.Length > FINISH_MODE_HEADER.Length)
             {
-                var chooseMode = TranslateFinishMode(line.Substring(FINISH_MODE_HEADER.Length));
-                if(chooseMode.HasValue)
+                var finishMode = TranslateFinishMode(line.Substring(FINISH_MODE_HEADER.Length));
+                if(finishMode.HasValue)
                 {
-                    TargetFinish = chooseMode.Value;
+                    TargetFinish = finishMode.Value;
                     return true;
                 }
             }
@@ -361,7 +361,7 @@ namespace mtype
             }
             catch (Exception e)
             {
-                Log.Error("Drill.GetFirstLine exception : " + e.ToString());
+                Log.Error("InputTargets.GetFirstLine exception : " + e.ToString());
                 return null;
             }
             // An empty first line gives the file name without its extension as the title. A read

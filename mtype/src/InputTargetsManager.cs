@@ -45,21 +45,21 @@ namespace mtype
                 return false;
             var bodyName = System.IO.Path.GetFileNameWithoutExtension(path);
             // Uses DrillManager's naming, so a clash tries name_00 up to name_99 before giving up.
-            var iPath = DrillManager.MakeUniquePath(Utility.AppDataFolder, bodyName, 2, DRILL_EXT);
-            if (string.IsNullOrEmpty(iPath))
+            var destPath = DrillManager.MakeUniquePath(Utility.AppDataFolder, bodyName, 2, DRILL_EXT);
+            if (string.IsNullOrEmpty(destPath))
                 return false;
             try
             {
                 // File.Copy does not overwrite. If the chosen name already exists, it throws and
                 // nothing is added.
-                File.Copy(path, iPath);
+                File.Copy(path, destPath);
             }
             catch (Exception e)
             {
                 Log.Error("InputTargetsManager.AddDrill exception : " + e.ToString());
                 return false;
             }
-            Drills.Add(new InputTargets(iPath));
+            Drills.Add(new InputTargets(destPath));
             return true;
         }
         public void RemoveDrill(InputTargets target)

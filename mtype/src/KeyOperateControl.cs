@@ -170,8 +170,8 @@ namespace mtype {
 
         private void UpdateDisplay() {
             for(int i = 0; i < Labels.Count; ++i) {
-                int ii = _selecter.TopIndex + i;
-                Labels[i].Text = ii < Items.Count ? Items[ii] : "";
+                int itemIndex = _selecter.TopIndex + i;
+                Labels[i].Text = itemIndex < Items.Count ? Items[itemIndex] : "";
                 // Highlight colours are written directly only when fully shown; during a fade
                 // OnAnimation sets them each tick.
                 if(_animation.IsMax) {

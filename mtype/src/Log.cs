@@ -55,8 +55,6 @@ namespace mtype
 
         private Log()
         {
-            string fileBaseName = System.IO.Path.Combine(Utility.AppDataFolder, Utility.MyName);
-
             string pathOldest = LogFileNameGeneration(LOG_GENERATION);
             // The oldest file is deleted first so that no move below lands on an existing file.
             if (File.Exists(pathOldest))
@@ -69,13 +67,13 @@ namespace mtype
             // name is already free.
             for (int i = LOG_GENERATION - 1; i >= 0; --i )
             {
-                string path1 = LogFileNameGeneration(i);
-                if (File.Exists(path1))
+                string fromPath = LogFileNameGeneration(i);
+                if (File.Exists(fromPath))
                 {
-                    string path2 = LogFileNameGeneration(i + 1);
+                    string toPath = LogFileNameGeneration(i + 1);
                     // A failed move is ignored, and writing then appends to the file still at the
                     // current name.
-                    try { File.Move(path1, path2); }
+                    try { File.Move(fromPath, toPath); }
                     catch (Exception) { }
                 }
             }

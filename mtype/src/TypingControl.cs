@@ -200,28 +200,28 @@ namespace mtype
 			// skipped.
 			if (lScore == null) return;
 
-			var timePad = Utility.GetFontSize(this, Config.D.TypeFont, Padding, 13, 4);
-			var uiPad = Utility.GetFontSize(this, Config.D.UIFont, Padding, 18, 6);
+			var typeFontSize = Utility.GetFontSize(this, Config.D.TypeFont, Padding, 13, 4);
+			var uiFontSize = Utility.GetFontSize(this, Config.D.UIFont, Padding, 18, 6);
 
-			lTime.Font = new Font(Config.D.UIFont, uiPad);
+			lTime.Font = new Font(Config.D.UIFont, uiFontSize);
 			lTime.Location = new Point(0, 0);
 			lTime.Size = new Size(ClientSize.Width, ClientSize.Height / 6);
 
-			lScore.Font = new Font(Config.D.UIFont, uiPad);
+			lScore.Font = new Font(Config.D.UIFont, uiFontSize);
 			// Rows are in 24ths of the height; at 480 px: time 0–80, score 80–160, reading
 			// 160–260, text 260–380, next 400–480.
 			lScore.Location = new Point(0, ClientSize.Height / 6);
 			lScore.Size = new Size(ClientSize.Width, ClientSize.Height / 6);
 
-			lRuby.Font = new Font(Config.D.TypeFont, timePad * 5 / 6);
+			lRuby.Font = new Font(Config.D.TypeFont, typeFontSize * 5 / 6);
 			lRuby.Location = new Point(0, ClientSize.Height * 8 / 24);
 			lRuby.Size = new Size(ClientSize.Width, ClientSize.Height * 5 / 24);
 
-			lText.Font = new Font(Config.D.TypeFont, timePad);
+			lText.Font = new Font(Config.D.TypeFont, typeFontSize);
 			lText.Location = new Point(0, ClientSize.Height * 13 / 24);
 			lText.Size = new Size(ClientSize.Width, ClientSize.Height * 6 / 24);
 
-			lNext.Font = new Font(Config.D.TypeFont, timePad * 4 / 6);
+			lNext.Font = new Font(Config.D.TypeFont, typeFontSize * 4 / 6);
 			lNext.Location = new Point(0, ClientSize.Height * 20 / 24);
 			lNext.Size = new Size(ClientSize.Width, ClientSize.Height * 4 / 24);
 		}
@@ -232,15 +232,15 @@ namespace mtype
 		{
 			// Darkens red and green to 3/4 and doubles blue, capped at 255: (200,200,100) gives
 			// (150,150,200).
-			var nextColor = Color.FromArgb(Config.D.TextColor.R * 3 / 4, Config.D.TextColor.G * 3 / 4, Math.Min(Config.D.TextColor.B * 2, 255));
-			var color1 = Utility.InterpolateColor(Config.D.BackColor, Config.D.TextColor, Animation.Ratio);
-			var color1b = Utility.InterpolateColor(Config.D.BackColor, nextColor, Animation.Ratio);
+			var statusColor = Color.FromArgb(Config.D.TextColor.R * 3 / 4, Config.D.TextColor.G * 3 / 4, Math.Min(Config.D.TextColor.B * 2, 255));
+			var fadedTextColor = Utility.InterpolateColor(Config.D.BackColor, Config.D.TextColor, Animation.Ratio);
+			var fadedStatusColor = Utility.InterpolateColor(Config.D.BackColor, statusColor, Animation.Ratio);
 
-			lText.ForeColor = color1;
-			lNext.ForeColor = color1;
-			lRuby.ForeColor = color1;
-			lTime.ForeColor = color1b;
-			lScore.ForeColor = color1b;
+			lText.ForeColor = fadedTextColor;
+			lNext.ForeColor = fadedTextColor;
+			lRuby.ForeColor = fadedTextColor;
+			lTime.ForeColor = fadedStatusColor;
+			lScore.ForeColor = fadedStatusColor;
 
 		}
 
